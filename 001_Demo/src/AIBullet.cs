@@ -33,6 +33,20 @@ namespace Demo {
 		AI owner;
         Material alphaMaterial;
 
+		/// <summary>
+		/// A bullet at startLocation moving at velocity, opaque white until it fades. The first
+		/// bullet creates the mesh that all AI bullets share.
+		/// </summary>
+		public AIBullet(Device device, Vector3 startLocation, Vector3 velocity, AI owner) {
+			pos = startLocation;
+			vel = velocity;
+			this.owner = owner;
+			alphaMaterial.DiffuseColor = new ColorValue(1.0f, 1.0f, 1.0f, 1.0f);
+			alphaMaterial.AmbientColor = alphaMaterial.DiffuseColor;
+			if(bulletMesh == null)
+				bulletMesh = Mesh.Sphere(device, BulletMass, SlicesStacks, SlicesStacks);
+		}
+
 
 		/// <summary>
 		/// Called to clean up static resources.

@@ -37,6 +37,21 @@ namespace Demo {
 
         Material alphaMaterial;
 
+        /// <summary>
+        /// A bullet at startLocation moving at velocity, opaque white until it fades. The first
+        /// bullet creates the mesh that all bullets share.
+        /// </summary>
+        public Bullet(Device device, Vector3 startLocation, Vector3 velocity, Player owner)
+        {
+            pos = startLocation;
+            vel = velocity;
+            this.owner = owner;
+            alphaMaterial.DiffuseColor = new ColorValue(1.0f, 1.0f, 1.0f, 1.0f);
+            alphaMaterial.AmbientColor = alphaMaterial.DiffuseColor;
+            if (bulletMesh == null)
+                bulletMesh = Mesh.Sphere(device, BulletMass, SlicesStacks, SlicesStacks);
+        }
+
 
         /// <summary>
         /// Called to clean up static resources.

@@ -423,7 +423,7 @@ namespace Demo
                     }
                     else
                     {
-                        Actor target = ai.GetTarget();
+                        IMoveableObject target = ai.GetTarget();
                         Player theplayer = (Player)target;
                         if (theplayer.Dead)
                         {
@@ -851,6 +851,7 @@ namespace Demo
                 framework.IsNotifiedOnMouseMove = true;
                 framework.SetMouseCallback(new MouseCallback(run.OnMouseEvent));
                 framework.SetCallbackInterface(run); // this class
+                framework.SetWndProcCallback(new WndProcCallback(run.OnWndProc));
 
                 try
                 {

@@ -455,10 +455,10 @@ namespace Demo
 						p.Update(elapsedTime);
 				foreach(AI m_AI in aiList)
 				{
-					// Roaming ships scan only for the local player. Once a ship locks on, it
+					// Patrolling ships scan only for the local player. Once a ship locks on, it
 					// switches to ATTACK and intercepts from then on, because nothing here returns
-					// it to ROAM.
-					if(m_AI.CurrentState == AI.AI_STATE.ROAM)
+					// it to PATROL.
+					if(m_AI.CurrentState == AI.AI_STATE.PATROL)
 					{
 						if(m_AI.ScanForTarget(localPlayer))
 						{
@@ -859,6 +859,7 @@ namespace Demo
 				// Wire up our callbacks - this facilitates the IDeviceCreation and 
 				// IFramework notifications
 				f.SetCallbackInterface(gE);
+				f.SetWndProcCallback(new WndProcCallback(gE.OnWndProc));
 
                 try
                 {

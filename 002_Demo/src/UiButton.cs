@@ -30,6 +30,25 @@ namespace Demo
 		/// Setup the event
 		/// </summary>
 		public event EventHandler Click;
+
+		/// <summary>
+		/// Creates an enabled button drawn with the given sprite at location. Its clickable
+		/// rectangle starts at location and has the size of the off texture's source.
+		/// </summary>
+		public UiButton(Sprite renderer, Texture off, Rectangle offSource, Texture on, Rectangle onSource,
+			Vector3 location, GameEngine parent, Keys shortcutKey)
+		{
+			renderSprite = renderer;
+			buttonTextureOff = off;
+			this.offSource = offSource;
+			buttonTextureOn = on;
+			this.onSource = onSource;
+			this.location = location;
+			buttonRect = new Rectangle((int)location.X, (int)location.Y, offSource.Width, offSource.Height);
+			parentOwner = parent;
+			shortcut = shortcutKey;
+			IsEnabled = true;
+		}
         
 		/// <summary>
 		/// Called to enable or disable this button

@@ -1,0 +1,7 @@
+namespace Demo {
+	/// <summary>
+	/// What DeviceList keeps of one graphics adapter.
+	/// </summary>
+	internal class GraphicsInfo {
+	}
+}

@@ -1,0 +1,48 @@
+extern alias Demo002;
+using System;
+using System.Windows.Forms;
+using Microsoft.DirectX.Direct3D;
+using Xunit;
+
+public class StartTests
+{
+    // Each program opens its window on the main menu with the frame stats, keeps it through a
+    // close that OnWndProc vetoes, and closes on Escape with exit code 0, releasing the textures.
+    [Theory]
+    [InlineData(typeof(Demo.GameEngine))]
+    [InlineData(typeof(Demo002::Demo.GameEngine))]
+    public void StartsOnTheMenuAndEscapeQuits(Type engine)
+    {
+        Texture menuBackground = null;
+        int exitCode = GameRun.Start(engine, run =>
+        {
+            run.Frames(1.1);
+            Assert.Equal("Demo Game Engine", run.Window.Text);
+            Assert.True((bool)run["isMainMenuShowing"]);
+            Assert.Contains("fps", run.Framework.FrameStats);
+            menuBackground = (Texture)GameRun.Get(run["mainScreen"], "backgroundTexture");
+
+            run["canClose"] = false;
+            run.Window.Close();
+            Assert.False(run.Window.IsDisposed);
+
+            run.Type(Keys.Escape);
+        });
+        Assert.Equal(0, exitCode);
+        Assert.True(menuBackground.Disposed);
+    }
+
+    // Resizing the window resets the device: the camera's projection takes the new aspect.
+    [Fact]
+    public void ResizingResetsTheProjection()
+    {
+        GameRun.Start(typeof(Demo.GameEngine), run =>
+        {
+            float before = run.Framework.Device.Transform.Projection.M11;
+            run.Window.ClientSize = new System.Drawing.Size(960, 480);
+            Assert.Equal(960, run.Framework.Device.BackBufferDescription.Width);
+            Assert.Equal(before * 640 / 960, run.Framework.Device.Transform.Projection.M11, 4);
+            run.Type(Keys.Escape);
+        });
+    }
+}

@@ -106,17 +106,17 @@ public class GameRun
         Until(() => false, seconds);
     }
 
-    /// <summary>Runs frames until the condition holds or the time is up; returns the condition.</summary>
+    /// <summary>Runs frames, at least one, until the condition holds or the time is up.</summary>
     public bool Until(Func<bool> condition, double seconds)
     {
         Stopwatch clock = Stopwatch.StartNew();
-        while (!condition())
+        do
         {
-            if (clock.Elapsed.TotalSeconds > seconds)
-                return false;
             Application.DoEvents();
             Framework.Render3DEnvironment();
-        }
-        return true;
+            if (condition())
+                return true;
+        } while (clock.Elapsed.TotalSeconds < seconds);
+        return false;
     }
 }

@@ -27,11 +27,11 @@ public class BulletTests
         });
     }
 
-    // AI bullets wear the local ship's Armor down until it is dead.
+    // AI bullets wear the local ship's Armor down until it is dead; Escape still quits.
     [Fact]
     public void AIBulletsKillTheLocalShip()
     {
-        GameRun.Start(typeof(GameEngine), run =>
+        int exitCode = GameRun.Start(typeof(GameEngine), run =>
         {
             run.Type(Keys.F7);
             Player me = (Player)run["localPlayer"];
@@ -39,7 +39,9 @@ public class BulletTests
             Assert.True(run.Until(() => (bool)run["amDead"], 15));
             Assert.True(me.Dead);
             Assert.True(me.Armor <= 0);
+            run.Frames(0.5);
             run.Type(Keys.Escape);
         });
+        Assert.Equal(0, exitCode);
     }
 }

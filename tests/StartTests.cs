@@ -6,8 +6,9 @@ using Xunit;
 
 public class StartTests
 {
-    // Each program opens its window on the main menu with the frame stats, keeps it through a
-    // close that OnWndProc vetoes, and closes on Escape with exit code 0, releasing the textures.
+    // Each program opens its window on the main menu with the frame stats and the device's
+    // texture filters set, keeps it through a close that OnWndProc vetoes, and closes on Escape
+    // with exit code 0, releasing the textures.
     [Theory]
     [InlineData(typeof(Demo.GameEngine))]
     [InlineData(typeof(Demo002::Demo.GameEngine))]
@@ -20,6 +21,7 @@ public class StartTests
             Assert.Equal("Demo Game Engine", run.Window.Text);
             Assert.True((bool)run["isMainMenuShowing"]);
             Assert.Contains("fps", run.Framework.FrameStats);
+            Assert.Equal(TextureFilter.Linear, run.Framework.Device.SamplerState[0].MinFilter);
             menuBackground = (Texture)GameRun.Get(run["mainScreen"], "backgroundTexture");
 
             run["canClose"] = false;

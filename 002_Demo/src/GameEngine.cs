@@ -228,9 +228,9 @@ namespace Demo
 				e.Device.SamplerState[0].MagFilter = TextureFilter.Linear;
 
 			if (caps.TextureFilterCaps.SupportsMinifyAnisotropic)
-				e.Device.SamplerState[0].MagFilter = TextureFilter.Anisotropic;
+				e.Device.SamplerState[0].MinFilter = TextureFilter.Anisotropic;
 			else if (caps.TextureFilterCaps.SupportsMinifyLinear)
-				e.Device.SamplerState[0].MagFilter = TextureFilter.Linear;
+				e.Device.SamplerState[0].MinFilter = TextureFilter.Linear;
 
 			if (caps.TextureFilterCaps.SupportsMipMapLinear)
 				e.Device.SamplerState[0].MipFilter = TextureFilter.Linear;

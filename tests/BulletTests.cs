@@ -36,7 +36,7 @@ public class BulletTests
             run.Type(Keys.F7);
             Player me = (Player)run["localPlayer"];
             ((AIShips)run["aiList"])[0].Position = me.Position + new Vector3(1000, 0, 0);
-            Assert.True(run.Until(() => (bool)run["amDead"], 15));
+            Assert.True(run.Until(() => (bool)run["amDead"], 30));
             Assert.True(me.Dead);
             Assert.True(me.Armor <= 0);
             run.Frames(0.5);

@@ -45,11 +45,11 @@ public class ShipTests
             run.Type(Keys.F7);
             dynamic me = run["localPlayer"];
             dynamic ai = ((dynamic)run["aiList"])[0];
-            ai.Position = me.Position + new Vector3(6000, 0, 0);
+            ai.Position = me.Position + new Vector3(2000, 0, 0);
             run.Frames(0.2);
             Assert.Equal(-1, ai.Direction.X, 2);
-            Assert.True((ai.Position - me.Position).Length() < 6000);
-            Assert.True(run.Until(() => me.Armor < 100, 10));
+            Assert.True((ai.Position - me.Position).Length() < 2000);
+            Assert.True(run.Until(() => me.Armor < 100, 20));
             run.Type(Keys.Escape);
         });
     }

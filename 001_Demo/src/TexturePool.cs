@@ -12,16 +12,13 @@ namespace Demo
 
         public static Texture LoadTexture(Device device, string fileName)
         {
-            lock (textures)
+            Texture texture;
+            if (!textures.TryGetValue(fileName, out texture))
             {
-                Texture texture;
-                if (!textures.TryGetValue(fileName, out texture))
-                {
-                    texture = TextureLoader.FromFile(device, System.IO.Path.Combine(GameEngine.MediaPath, fileName));
-                    textures.Add(fileName, texture);
-                }
-                return texture;
+                texture = TextureLoader.FromFile(device, System.IO.Path.Combine(GameEngine.MediaPath, fileName));
+                textures.Add(fileName, texture);
             }
+            return texture;
         }
 
         /// <summary>
@@ -29,12 +26,9 @@ namespace Demo
         /// </summary>
         public static void ReleaseAllTextures()
         {
-            lock (textures)
-            {
-                foreach (Texture texture in textures.Values)
-                    texture.Dispose();
-                textures.Clear();
-            }
+            foreach (Texture texture in textures.Values)
+                texture.Dispose();
+            textures.Clear();
         }
     }
 }

@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -202,6 +203,8 @@ namespace Microsoft.DirectX.Direct3D
 
         public Sprite(Device device) { this.device = device; }
 
+        public Device Device { get { return device; } }
+
         public bool Disposed { get; private set; }
 
         public void Begin(SpriteFlags flags) { Flags = flags; }
@@ -210,7 +213,7 @@ namespace Microsoft.DirectX.Direct3D
 
         /// <summary>
         /// Paints the source rectangle of the texture with its centre point at position, through
-        /// the scaling and translation of Transform.
+        /// the scaling and translation of Transform, each channel modulated by color's.
         /// </summary>
         public void Draw(Texture srcTexture, Rectangle srcRectangle, Vector3 center, Vector3 position, int color)
         {
@@ -220,12 +223,23 @@ namespace Microsoft.DirectX.Direct3D
             RectangleF destination = new RectangleF(corner.X * Transform.M11 + Transform.M41,
                 corner.Y * Transform.M22 + Transform.M42, srcRectangle.Width * Transform.M11,
                 srcRectangle.Height * Transform.M22);
-            device.Canvas.DrawImage(srcTexture.Image, destination, srcRectangle, GraphicsUnit.Pixel);
+            Color modulation = Color.FromArgb(color);
+            ColorMatrix matrix = new ColorMatrix();
+            matrix.Matrix00 = modulation.R / 255f;
+            matrix.Matrix11 = modulation.G / 255f;
+            matrix.Matrix22 = modulation.B / 255f;
+            matrix.Matrix33 = modulation.A / 255f;
+            using (ImageAttributes attributes = new ImageAttributes())
+            {
+                attributes.SetColorMatrix(matrix);
+                device.Canvas.DrawImage(srcTexture.Image, Rectangle.Round(destination), srcRectangle.X, srcRectangle.Y,
+                    srcRectangle.Width, srcRectangle.Height, GraphicsUnit.Pixel, attributes);
+            }
         }
 
-        public void OnLostDevice() { }
+        public void OnLostDevice() { if (Disposed) throw new ObjectDisposedException("Sprite"); }
 
-        public void OnResetDevice() { }
+        public void OnResetDevice() { if (Disposed) throw new ObjectDisposedException("Sprite"); }
 
         public void Dispose() { Disposed = true; }
     }
@@ -258,9 +272,9 @@ namespace Microsoft.DirectX.Direct3D
             return DrawText(sprite, text, rect, format, color.ToArgb());
         }
 
-        public void OnLostDevice() { }
+        public void OnLostDevice() { if (Disposed) throw new ObjectDisposedException("Font"); }
 
-        public void OnResetDevice() { }
+        public void OnResetDevice() { if (Disposed) throw new ObjectDisposedException("Font"); }
 
         public void Dispose()
         {

@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using Demo;
 using Microsoft.DirectX;
+using Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX.DirectSound;
 using Xunit;
 
@@ -27,7 +28,8 @@ public class BulletTests
         });
     }
 
-    // AI bullets wear the local ship's Armor down until it is dead; Escape still quits.
+    // AI bullets wear the local ship's Armor down until it is dead; the death screen shows in a
+    // font of its own, and then the window closes.
     [Fact]
     public void AIBulletsKillTheLocalShip()
     {
@@ -35,12 +37,13 @@ public class BulletTests
         {
             run.Type(Keys.F7);
             Player me = (Player)run["localPlayer"];
+            Font hudFont = (Font)run["myFont"];
             ((AIShips)run["aiList"])[0].Position = me.Position + new Vector3(1000, 0, 0);
             Assert.True(run.Until(() => (bool)run["amDead"], 30));
             Assert.True(me.Dead);
             Assert.True(me.Armor <= 0);
-            run.Frames(0.5);
-            run.Type(Keys.Escape);
+            Assert.True(run.Until(() => run.Window.IsDisposed, 5));
+            Assert.True(hudFont.Disposed);
         });
         Assert.Equal(0, exitCode);
     }

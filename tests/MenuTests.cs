@@ -41,10 +41,19 @@ public class MenuTests
         });
     }
 
+    // Quit clicked closes the window, and its button raises Click once though it is enabled again.
     [Fact]
     public void QuitClosesTheWindow()
     {
-        int exitCode = GameRun.Start(typeof(Demo.GameEngine), run => run.Click(300, 320));
+        int clicks = 0;
+        int exitCode = GameRun.Start(typeof(Demo.GameEngine), run =>
+        {
+            Demo.UiButton quit = (Demo.UiButton)GameRun.Get(run["mainScreen"], "quitButton");
+            quit.IsEnabled = true;
+            quit.Click += delegate { clicks++; };
+            run.Click(300, 320);
+        });
         Assert.Equal(0, exitCode);
+        Assert.Equal(1, clicks);
     }
 }

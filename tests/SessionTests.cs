@@ -1,4 +1,5 @@
 extern alias Demo002;
+using System;
 using System.Windows.Forms;
 using Demo;
 using Xunit;
@@ -29,16 +30,20 @@ public class SessionTests
         });
     }
 
-    // Join with no host name starts the game alone.
-    [Fact]
-    public void JoinWithNoHostNamePlaysAlone()
+    // Join with no host name starts the game alone, and the joining ship fires.
+    [Theory]
+    [InlineData(typeof(GameEngine))]
+    [InlineData(typeof(Demo002::Demo.GameEngine))]
+    public void JoinWithNoHostNamePlaysAlone(Type engine)
     {
-        GameRun.Start(typeof(GameEngine), run =>
+        GameRun.Start(engine, run =>
         {
             run.Type(Keys.F8);
             run.Frames(1);
             Assert.True((bool)run["isWorldLoaded"]);
-            Assert.False(((Player)run["remotePlayer"]).IsPlayerConnected);
+            Assert.False(((dynamic)run["remotePlayer"]).IsPlayerConnected);
+            run.Hold(Keys.Space, 0.1);
+            Assert.Equal(1, ((dynamic)run["allBullets"]).Count);
             run.Type(Keys.Escape);
         });
     }

@@ -1,3 +1,6 @@
+extern alias Demo002;
+using System;
+using System.Collections;
 using System.Windows.Forms;
 using Demo;
 using Microsoft.DirectX;
@@ -36,6 +39,29 @@ public class WorldTests
             run.KeyUp(Keys.Space);
             run.Frames(0.6);
             Assert.True(vertices() < alone + 50);
+            run.Type(Keys.Escape);
+        });
+    }
+
+    // With every enemy down the next level loads, and its one mirror of the other machine stays
+    // connected.
+    [Theory]
+    [InlineData(typeof(GameEngine))]
+    [InlineData(typeof(Demo002::Demo.GameEngine))]
+    public void NextLevelKeepsTheConnectedMirror(Type engine)
+    {
+        GameRun.Start(engine, run =>
+        {
+            run.Type(Keys.F7);
+            dynamic mirror = run["remotePlayer"];
+            mirror.IsPlayerConnected = true;
+            ((dynamic)run["aiList"]).Clear();
+            run["AICounter"] = 0;
+            Assert.True(run.Until(() => (int)run["CurrentLevel"] == 2 && (bool)run["isWorldLoaded"], 10));
+            dynamic next = run["remotePlayer"];
+            Assert.NotSame(mirror, next);
+            Assert.True(next.IsPlayerConnected);
+            Assert.Same(next, Assert.Single((IEnumerable)run["playerList"]));
             run.Type(Keys.Escape);
         });
     }

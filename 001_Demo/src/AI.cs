@@ -473,6 +473,9 @@ namespace Demo
 			{
 				// Every constructor creates both together, so the sprite check covers the font as
 				// well.
+				// The device outlives this ship, so its lost/reset events are unhooked.
+				playerFontSprite.Device.DeviceLost -= new EventHandler(this.OnDeviceLost);
+				playerFontSprite.Device.DeviceReset -= new EventHandler(this.OnDeviceReset);
 				playerFontSprite.Dispose();
 				playerFont.Dispose();
 			}

@@ -123,8 +123,8 @@ namespace Demo {
                 case CameraType.ThirdPersonClose:
                     newEyeVector.Add(Vector3.Scale(trackingObject.Direction, -trackingObject.Radius));
                     newLookAt.Add(Vector3.Scale(trackingObject.Direction, trackingObject.Radius));
-                    newEyeVector.Y = trackingObject.Radius;
-                    newLookAt.Y = trackingObject.Radius / 8.0f;
+                    newEyeVector.Y = trackingObject.Position.Y + trackingObject.Radius;
+                    newLookAt.Y = trackingObject.Position.Y + trackingObject.Radius / 8.0f;
                     break;
                 case CameraType.ThirdPersonFar:
                     // The eye sits two radii behind and 0.75 radius above the object. The look-at

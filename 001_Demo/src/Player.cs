@@ -214,6 +214,8 @@ namespace Demo
             }
             if (playerFontSprite != null)
             {
+                playerFontSprite.Device.DeviceLost -= new EventHandler(this.OnDeviceLost);
+                playerFontSprite.Device.DeviceReset -= new EventHandler(this.OnDeviceReset);
                 playerFontSprite.Dispose();
                 playerFont.Dispose();
             }

@@ -11,6 +11,10 @@ namespace Demo {
 		public void Add(Player p) {
 			playerList.Add(p);
 		}
+
+		public void Remove(Player p) {
+			playerList.Remove(p);
+		}
 		#region IEnumerable Members
 
 		public System.Collections.IEnumerator GetEnumerator()

@@ -124,7 +124,12 @@ namespace Demo
             GC.SuppressFinalize(this);
             // Nulling the sprite after disposal makes repeated Dispose calls harmless.
             if (renderSprite != null)
+            {
+                // The device outlives this screen: stop its lost/reset events reaching it
+                renderSprite.Device.DeviceLost -= new System.EventHandler(this.OnDeviceLost);
+                renderSprite.Device.DeviceReset -= new System.EventHandler(this.OnDeviceReset);
                 renderSprite.Dispose();
+            }
             renderSprite = null;
         }
     }

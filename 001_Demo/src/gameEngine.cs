@@ -52,6 +52,7 @@ namespace Demo
         /// testing the local player.
         /// </summary>
         private bool amDead = false; // for local datastructres to render death screen rather than the player
+        private bool doneLost = false; // the death screen is shown: the next frame closes the window
         private NetworkEngine network = null;
         private float networkTime = 0f;
         private float minNetworkTime = 0.01f;
@@ -185,6 +186,7 @@ namespace Demo
 
             // Reset the fonts
             debugFont.OnResetDevice();
+            myFont.OnResetDevice();
             
             // Set Texture filters
             Microsoft.DirectX.Direct3D.Caps caps = sF.DeviceCaps;
@@ -209,6 +211,8 @@ namespace Demo
         {
             if( debugFont != null && debugFont.Disposed == false)
                 debugFont.OnLostDevice();
+            if( myFont != null && myFont.Disposed == false)
+                myFont.OnLostDevice();
         }
 
         // Keyboard 
@@ -296,7 +300,19 @@ namespace Demo
             // Pauses the calling thread for two seconds before loading, so nothing is drawn during
             // that time.
             System.Threading.Thread.Sleep(2000);
+            // A reload releases the previous sky and players; the previous mirror leaves the
+            // player list and hands on whether the other machine is connected.
+            if (worldSky != null)
+                worldSky.Dispose();
             worldSky = new Skybox(sF.Device);
+            bool peerConnected = false;
+            if (remotePlayer != null)
+            {
+                peerConnected = remotePlayer.IsPlayerConnected;
+                playerList.Remove(remotePlayer);
+                localPlayer.Dispose();
+                remotePlayer.Dispose();
+            }
 
             if( isHost ){
                 localPlayer = new Player(sF.Device, this, sF.Window,
@@ -312,17 +328,18 @@ namespace Demo
                 playerList.Add(remotePlayer);
             } else{
                 remotePlayer = new Player(sF.Device, this, sF.Window,
-                    "Remote", false, "viper4.x", Color.Cyan);
+                    "Remote", false, "raider.x", Color.Cyan);
                 remotePlayer.Position = new Vector3(500.0f, 0.0f, 500.0f );
                 remotePlayer.Rotation = (float)Math.PI;
-                remotePlayer.Fired +=new EventHandler(OnPlayerFire);
                 playerList.Add(remotePlayer);
 
                 localPlayer = new Player(sF.Device, this, sF.Window,
                     Environment.UserName, true, "viper4.x", Color.PaleVioletRed);
                 localPlayer.Position = new Vector3(-200.0f, 0.0f, -500.0f );
                 localPlayer.Rotation = (float)Math.PI;
+                localPlayer.Fired +=new EventHandler(OnPlayerFire);
             }
+            remotePlayer.IsPlayerConnected = peerConnected;
 
             
             switch (CurrentLevel)
@@ -647,7 +664,6 @@ namespace Demo
         {
             bool didBeginScene = false;
             bool levelDone = false; // level up render screeen
-            bool doneLost = false;
 
             // Clear the backbuffers and the zbuffer
             device.Clear( ClearFlags.Target | ClearFlags.ZBuffer, 0, 1.0f, 0 );
@@ -675,6 +691,7 @@ namespace Demo
                 else if (amDead)
                 {
                     System.Threading.Thread.Sleep(300);
+                    myFont.Dispose();
                     myFont = new Microsoft.DirectX.Direct3D.Font(device,
                         new System.Drawing.Font("Arial", 22));
 
@@ -728,6 +745,7 @@ namespace Demo
                     // player exits.
                     if (CurrentLevel < 3)
                     {
+                        myFont.Dispose();
                         myFont = new Microsoft.DirectX.Direct3D.Font(device,
                             new System.Drawing.Font("Arial", 22));
                         myFont.DrawText(null, string.Format("ALL ENEMIES DEFEATED"),
@@ -819,6 +837,7 @@ namespace Demo
             {
                 // Debug Font For FPS stats
                 debugFont.Dispose();
+                myFont.Dispose();
 
                 // Remove textures from the pool that are not used. And memory
                 TexturePool.ReleaseAllTextures();

@@ -342,7 +342,21 @@ namespace Demo
 			Thread.Sleep(2000);
 			
 			//Skybox
+			// A reload releases the previous one first
+			if (worldSky != null)
+				worldSky.Dispose();
 			worldSky = new Skybox(sF.Device);
+
+			// A reload also releases the previous players, and the previous mirror leaves the
+			// player list, handing on whether the other machine is connected.
+			bool peerConnected = false;
+			if (remotePlayer != null)
+			{
+				peerConnected = remotePlayer.IsPlayerConnected;
+				playerList.Remove(remotePlayer);
+				localPlayer.Dispose();
+				remotePlayer.Dispose();
+			}
 
 			// The host and the guest swap models and start spots, so each machine's local ship
 			// matches the other machine's remote mirror: the host is at (500,0,500) and the guest
@@ -369,11 +383,9 @@ namespace Demo
 			else
 			{
 				// in this case, we're the guest - switch up the variables
-				remotePlayer = new Player(sF.Device, this, sF.Window, "Remote", false, "viper4.x", System.Drawing.Color.Cyan);
+				remotePlayer = new Player(sF.Device, this, sF.Window, "Remote", false, "raider.x", System.Drawing.Color.Cyan);
 				remotePlayer.Position =  new Vector3(500, 0, 500);
 				remotePlayer.Rotation = (float)Math.PI;
-				// Wire event
-				remotePlayer.Fired +=new EventHandler(OnPlayerFire);
 
 				// remote will be updated in UDP pipeline
 				playerList.Add(remotePlayer);
@@ -382,7 +394,10 @@ namespace Demo
 				localPlayer = new Player(sF.Device, this, sF.Window, System.Environment.UserName, true, "viper4.x", System.Drawing.Color.PaleVioletRed);
 				localPlayer.Position = new Vector3(-200, 0, -500);
 				localPlayer.Rotation = (float)Math.PI;
+				// Wire event
+				localPlayer.Fired +=new EventHandler(OnPlayerFire);
 			}
+			remotePlayer.IsPlayerConnected = peerConnected;
 
 			// more AI players on the higher levels
 			switch (CurrentLevel)

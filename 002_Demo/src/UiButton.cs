@@ -86,8 +86,8 @@ namespace Demo
 		public bool IsEnabled
 		{
 			get { return enabled; }
-			// Every assignment re-hooks the events, even when the value has not changed.
-			set { enabled = value; HookEvents(); }
+			// The events are hooked or unhooked only when the value changes, so each is hooked once.
+			set { if (enabled != value) { enabled = value; HookEvents(); } }
 		}
 
 		// We've moved - are we over a button?

@@ -23,10 +23,10 @@ namespace Demo
 		public static readonly Vector3 ObjectCenter = new Vector3();
 
 		/// <summary>
-		/// All four channels are 0, so the sprite colour is fully transparent black when passed to
-		/// Sprite.Draw.
+		/// All four channels are 1, so the sprite colour is opaque white and Sprite.Draw shows the
+		/// textures as they are.
 		/// </summary>
-		public static readonly int SpriteColor = new Color4(0.0f, 0.0f, 0.0f, 0.0f).ToArgb();
+		public static readonly int SpriteColor = new Color4(1.0f, 1.0f, 1.0f, 1.0f).ToArgb();
 		#endregion
 
 		/// <summary>
@@ -157,7 +157,12 @@ namespace Demo
 			GC.SuppressFinalize(this);
 
 			if (renderSprite != null)
+			{
+				// Unhook from the device, which outlives this screen
+				renderSprite.Device.DeviceLost -= new EventHandler(OnDeviceLost);
+				renderSprite.Device.DeviceReset -= new EventHandler(OnDeviceReset);
 				renderSprite.Dispose();
+			}
 			renderSprite = null;
 		}
 	}

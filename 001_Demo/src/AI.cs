@@ -237,9 +237,8 @@ namespace Demo
             // draw our craft.
             if (myShip != null && c.ObjectInFrustum(this))
             {
-                Vector3 v = Position;
                 engine.SetWorldTransform(myShip.ShipRotationMatrix *
-                                       Matrix.Translation(v) * Matrix.Translation(myShip.Center));
+                                       Matrix.Translation(Position) * Matrix.Translation(myShip.Center));
                 myShip.Draw(engine);
             }
         }
@@ -405,8 +404,8 @@ namespace Demo
             bulletVelocity = Vector3.Scale(myShip.ShipDirection, AIBullet.BulletStrenth);
             // Spread is added in X and Z only, so the heading's Y component is kept. For example,
             // heading (0,0,1) yields velocity (ex, 0, 1800 + ez).
-            Vector3 error = new Vector3((float)random.Next(-bullError, bullError), 0,
-                                        (float)random.Next(-bullError, bullError));
+            Vector3 error = new Vector3(random.Next(-bullError, bullError), 0,
+                                        random.Next(-bullError, bullError));
             bulletVelocity = bulletVelocity + error;
         }
 

@@ -107,7 +107,6 @@ namespace Demo {
 			this.alphaMaterial.DiffuseColor = new ColorValue(
 				1.0f, 1.0f, 1.0f, (1.0f - aliveTime / LifeTime) );
 
-			Vector3 oldPos = pos;
 			// Gravity changes the velocity before the position step, so each frame moves at the
 			// already updated speed.
 			vel.Y += (GravityForce * elapsedTime);
@@ -122,9 +121,7 @@ namespace Demo {
         {
             get
             {
-                Vector3 temp = vel;
-                temp.Normalize();
-                return temp;
+                return Vector3.Normalize(vel);
             }
         }
 

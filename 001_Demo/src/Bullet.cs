@@ -120,7 +120,6 @@ namespace Demo {
             this.alphaMaterial.DiffuseColor = new ColorValue(
                 1.0f, 1.0f, 1.0f, (1.0f - aliveTime / LifeTime));
 
-            Vector3 oldPos = pos;
             // Velocity is updated before position, so the step already includes this frame's
             // gravity.
             vel.Y += (GravityForce * elapsedTime);

@@ -972,7 +972,6 @@ namespace Demo
         // MAIN MENU EVENTS
         private void OnHostGame(object sender, EventArgs e)
         {
-            MainUiScreen theScreen = sender as MainUiScreen;
             sF.Render3DEnvironment(); // cannot bit load and start game AND read user input, so start
             // game
 

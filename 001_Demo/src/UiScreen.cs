@@ -101,7 +101,7 @@ namespace Demo
                 {
                     // Stretches the background to fill the screen. For example, a 1024x512 texture
                     // on a 640x480 screen scales by 0.625 and 0.9375.
-                    renderSprite.Transform = Matrix.Scaling(((float)screenWidth/(float)backgroundSource.Width), ((float)screenHeight/(float)backgroundSource.Height), 0);
+                    renderSprite.Transform = Matrix.Scaling(((float)screenWidth/backgroundSource.Width), ((float)screenHeight/backgroundSource.Height), 0);
                     renderSprite.Draw(backgroundTexture, backgroundSource, 
                                 UiScreen.ObjectCenter,
                                 UiScreen.ObjectCenter,//This will center the object

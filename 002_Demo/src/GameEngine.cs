@@ -198,7 +198,7 @@ namespace Demo
 
 			// Make sure we have an aspect that we can live with . DX Default is 45 degrees.
 			sceneCamera.SetProjParameters((float)Math.PI / 3,
-				(float)desc.Width / (float)desc.Height, 1.0f, 200000.0f);
+				(float)desc.Width / desc.Height, 1.0f, 200000.0f);
 
 			// Set our projection model
 			e.Device.Transform.Projection = sceneCamera.ProjectionMatrix;
@@ -976,8 +976,6 @@ namespace Demo
 		// Host a new game
 		private void OnHostGame(object sender, EventArgs e)
 		{
-			MainUiScreen mUI = sender as MainUiScreen;
-
 			// Render3DEnvironment is called before LoadWorld, so the device is live for the meshes
 			// and textures LoadWorld creates.
 			sF.Render3DEnvironment();

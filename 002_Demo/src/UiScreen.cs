@@ -127,8 +127,8 @@ namespace Demo
 				{
 					// set a scaling transform
 					renderSprite.Transform = Matrix.Scaling(
-						(float)screenWidth / (float)backgroundSource.Width,
-						(float)screenHeight / (float)backgroundSource.Height, 0.0f);
+						(float)screenWidth / backgroundSource.Width,
+						(float)screenHeight / backgroundSource.Height, 0.0f);
 
 					// Draw the background, offset correctly
 					renderSprite.Draw(backgroundTexture, backgroundSource,

@@ -18,7 +18,7 @@ namespace Demo
 
         //used in drawing calculation
         public static readonly Vector3 ObjectCenter = new Vector3(0f, 0f, 0f);
-        public static readonly int SpriteColor = unchecked((int)0xFFFFFFFF);
+        public static readonly int SpriteColor = Color.White.ToArgb();
         protected Rectangle backgroundSource;
         private bool isCentered = false;
         protected Vector3 centerUpper;

@@ -7,9 +7,9 @@ namespace Demo {
 	/// </summary>
 	public class AIBullet : IMoveableObject {
         /// <summary>
-        /// Also serves as the collision and frustum radius returned by Radius, 8 units.
+        /// The sphere's radius, also used for collisions and the frustum test: 8 units.
         /// </summary>
-        public const float BulletMass = 8.0f;
+        public const float BulletRadius = 8.0f;
 		private const int SlicesStacks = 4;
 		private const float GravityForce = 1.0f;
 		private const float LifeTime = 3.0f; // alive for 3 seconds.
@@ -44,7 +44,7 @@ namespace Demo {
 			alphaMaterial.DiffuseColor = new ColorValue(1.0f, 1.0f, 1.0f, 1.0f);
 			alphaMaterial.AmbientColor = alphaMaterial.DiffuseColor;
 			if(bulletMesh == null)
-				bulletMesh = Mesh.Sphere(device, BulletMass, SlicesStacks, SlicesStacks);
+				bulletMesh = Mesh.Sphere(device, BulletRadius, SlicesStacks, SlicesStacks);
 		}
 
 
@@ -88,7 +88,7 @@ namespace Demo {
 		/// The radius of the bullet, assume a sphere
 		/// </summary>
 		public float Radius {
-			get { return BulletMass; }
+			get { return BulletRadius; }
 		}
 		/// <summary>
 		/// The bullet's position

@@ -8,9 +8,9 @@ namespace Demo {
     public class Bullet : IMoveableObject
     {
         /// <summary>
-        /// Doubles as the collision and frustum radius returned by Radius, 8 units.
+        /// The sphere's radius, also used for collisions and the frustum test: 8 units.
         /// </summary>
-        public const float BulletMass = 8.0f;
+        public const float BulletRadius = 8.0f;
         private const int SlicesStacks = 4;
         private const float GravityForce = 1.0f;
         /// <summary>
@@ -49,7 +49,7 @@ namespace Demo {
             alphaMaterial.DiffuseColor = new ColorValue(1.0f, 1.0f, 1.0f, 1.0f);
             alphaMaterial.AmbientColor = alphaMaterial.DiffuseColor;
             if (bulletMesh == null)
-                bulletMesh = Mesh.Sphere(device, BulletMass, SlicesStacks, SlicesStacks);
+                bulletMesh = Mesh.Sphere(device, BulletRadius, SlicesStacks, SlicesStacks);
         }
 
 
@@ -92,7 +92,7 @@ namespace Demo {
         /// </summary>
         public float Radius
         {
-            get { return BulletMass; }
+            get { return BulletRadius; }
         }
         public int Damage
         {

@@ -912,7 +912,7 @@ namespace Demo
 
             Player theShip = sender as Player;
 
-            Vector3 BulAtBarrelStart, BulAtBarrelEnd;
+            Vector3 bulletStart, bulletVelocity;
 
             // Bullets are added under the same lock that the update and draw passes hold while
             // they iterate.
@@ -924,15 +924,15 @@ namespace Demo
             // Add a particle effect
             if (particleEffects != null)
             {
-                theShip.GetBulletStartLocation(out BulAtBarrelStart, out BulAtBarrelEnd);
-                particleEffects.AddFiringEffect(50, BulAtBarrelStart, BulAtBarrelEnd);
+                theShip.GetBulletStartLocation(out bulletStart, out bulletVelocity);
+                particleEffects.AddFiringEffect(50, bulletStart, bulletVelocity);
             }
         }
 
         private void OnAIFire(object sender, EventArgs e)
         {
             AI theAI = sender as AI;
-            Vector3 BulAtBarrelStart, BulAtBarrelEnd;
+            Vector3 bulletStart, bulletVelocity;
             lock (AIbullets)
             {
                 theAI.FireRound(sF.Device, AIbullets); // AI BULLET
@@ -942,8 +942,8 @@ namespace Demo
             // Add a particle effect
             if (particleEffects != null)
             {
-                theAI.GetBulletStartLocation(out BulAtBarrelStart, out BulAtBarrelEnd);
-                particleEffects.AddFiringEffect(50, BulAtBarrelStart, BulAtBarrelEnd);
+                theAI.GetBulletStartLocation(out bulletStart, out bulletVelocity);
+                particleEffects.AddFiringEffect(50, bulletStart, bulletVelocity);
             }
         }
 

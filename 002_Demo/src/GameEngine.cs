@@ -910,7 +910,7 @@ namespace Demo
 		private void OnPlayerFire(object sender, EventArgs e)
 		{
 			Player p = sender as Player;
-			Vector3 a, v;
+			Vector3 bulletStart, bulletVelocity;
 
 			// add bullet to allBullets list, will use this to check
 			// if the AI is shot
@@ -924,8 +924,8 @@ namespace Demo
 			// Create some nice effects
 			if (particleEffects != null)
 			{
-				p.GetBulletStartLocation(out a, out v);
-				particleEffects.AddFiringEffect(50, a, v);
+				p.GetBulletStartLocation(out bulletStart, out bulletVelocity);
+				particleEffects.AddFiringEffect(50, bulletStart, bulletVelocity);
 			}
 		}
 
@@ -933,7 +933,7 @@ namespace Demo
 		private void OnAIFire(object sender, EventArgs e)
 		{
 			AI m_AI = sender as AI;
-			Vector3 a, v;
+			Vector3 bulletStart, bulletVelocity;
 
 			// add bullet to AIBullets list
 			// this will be used to check whether the local player or remote player is shot by the AI ship
@@ -946,8 +946,8 @@ namespace Demo
 			// Create some nice effects
 			if (particleEffects != null)
 			{
-				m_AI.GetBulletStartLocation(out a, out v);
-				particleEffects.AddFiringEffect(50, a, v);
+				m_AI.GetBulletStartLocation(out bulletStart, out bulletVelocity);
+				particleEffects.AddFiringEffect(50, bulletStart, bulletVelocity);
 			}
 		}
 
